@@ -37,6 +37,7 @@ namespace Boids
 			// Horizontal habitat pull is divided by the half-extent, e.g. x=10 gives 0.1, while
 			// vertical pull is unscaled. A zero x or z extent gives infinity.
 			reverseHabitatArea = new Vector3(1.0f / habitatArea.x, 1.0f, 1.0f / habitatArea.z);
+			Initialize();
 		}
 
 		protected virtual void Initialize()
