@@ -87,7 +87,7 @@ namespace Boids
 			}
 			if (n > 0)
 				center /= n;
-			center.y = 0;
+			center.y = b.Position.y;
 			center -= b.Position;
 			// A creature within sqrt(2)·boidSize of the centre gets no pull.
 			if (center.sqrMagnitude < boidSize * boidSize * 2)

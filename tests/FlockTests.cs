@@ -90,7 +90,7 @@ public class FlockTests
 		Assert.False(killed);
 
 		flock.CreatureDestroyed(far);
-		Assert.Equal(Vector3.zero, flock.CenterOfMassAttractionForBoid(a));
+		Assert.Equal(Vector3.zero, flock.CenterOfMassAttractionForBoid(Bird(flock, new Vector3(0, 5, 0))));
 	}
 
 	[Fact]
