@@ -123,7 +123,6 @@ namespace Boids
 			Vector3 attractionForce = Vector3.zero;
 			
 			var p = b.Position;
-			var lp = b.LocalPosition;
 
 			killed = false;
 			killer = null;
